@@ -138,6 +138,7 @@ public class ClipControl : MonoBehaviour
                 // screen size instead.
                 tmp.transform.localScale = new Vector3(3f, 3f, 3f);
                 ClipHeads.Add(tmp);
+                NSLeftHead = tmp;
             }
         }
         
@@ -147,7 +148,7 @@ public class ClipControl : MonoBehaviour
     public void OnRightJoyconActivated()
     {
         DestoryAllTouchClipHead();
-        if (NSLeftHead != null)
+        if (NSRightHead != null)
             return;
         if (EnableControl)
         {
@@ -179,6 +180,7 @@ public class ClipControl : MonoBehaviour
                 tmp.IsNSLeftClipHead = false;
                 tmp.transform.localScale = new Vector3(3f, 3f, 3f);
                 ClipHeads.Add(tmp);
+                NSRightHead = tmp;
             }
         }
         

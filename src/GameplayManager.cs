@@ -2,20 +2,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using AutoLocalization;
-using CielaSpike;
 using DG.Tweening;
-using FlockingBehavior;
 using HedgehogTeam.EasyTouch;
 using MoreMountains.NiceVibrations;
 using PaperPlaneTools;
 using PostProcess;
 using UnityEngine;
 using UnityEngine.Analytics;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.NativePlugins.Internal;
 
 public class GameplayManager : MonoBehaviour
 {

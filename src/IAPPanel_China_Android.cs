@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class IAPPanel_China_Android : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LanguagePanel : MonoBehaviour
+{
+    public void HidePanel()
+    {
+        gameObject.SetActive(false);
+    }
+}

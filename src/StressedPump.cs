@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StressedPump : MonoBehaviour
+{
+    public AngerLogic AngerLogic;
+}
