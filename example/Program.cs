@@ -111,7 +111,9 @@ public static class Program
         if (m is MethodInfo mi)
         {
             var ps = mi.GetParameters();
-            var texts = ps.Length > 0 && words.Length > ps.Length ? words.Take(ps.Length - 1).Append(string.Join(" ", words.Skip(ps.Length - 1))).ToArray() : words;
+            // The last word argument takes the rest of the line.
+            var n = ps.Count(p => p.ParameterType != typeof(Action));
+            var texts = n > 0 && words.Length > n ? words.Take(n - 1).Append(string.Join(" ", words.Skip(n - 1))).ToArray() : words;
             result = mi.Invoke(owner, ps.Select((p, i) =>
                 p.ParameterType == typeof(Action) ? (Action)(() => Console.WriteLine(p.Name + " called"))
                 : i < texts.Length ? Value(texts[i], p.ParameterType)

@@ -40,6 +40,8 @@ public static class Scene
         gm.RateGamePanel = Add<RateGamePanel>("RateGamePanel");
         gm.PopupPanel = Fill(Add<PopUpPanel>("PopUp"));
         gm.CreditsPanel = Fill(Add<CreditsPanel>("Credits"));
+        gm.CreditsPanel.Texts.AddRange(new[] { gm.CreditsPanel.GameTitleText, gm.CreditsPanel.SpecialThanksText });
+        gm.CreditsPanel.Images.Add(gm.CreditsPanel.SocialMediaImage);
         gm.GameLevelPrefabs = GameConstant.LevelIdMap.Select(Level).ToList();
         Fill(gm);
         gm.LaunchPanelImage.color = gm.LaunchPanelImage2.color = Color.white;

@@ -19,6 +19,7 @@ public class LevelTests : GameTest
     public void StoryModeSharesThenShowsTheMenuThenStartsTheNextLevel()
     {
         Play(101);
+        Game.GameLevelTopDialogueText.text = "Ouch";
         Game.CurrentGameLevel.LevelFinished = true;
         Do("call GameplayManager CaptureSharingSreenShoot");
         Do("call GameplayManager GoToNextLevel 101 1");
@@ -29,6 +30,7 @@ public class LevelTests : GameTest
         Wait(0.2);
         Assert.True(Game.ScreenshootSpritePanelGameObject.activeSelf);
         Assert.False(Game.FearTvEffect.enabled);
+        Assert.Equal(string.Empty, Game.GameLevelTopDialogueText.text);
 
         Wait(3);
         var screen = Screenful();
@@ -259,6 +261,8 @@ public class LevelTests : GameTest
         Assert.False(Game.LanguageSettingPanel.gameObject.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("CurrentLanguageSetting"));
         Assert.Equal("你好", GameConstant.GetLevelCoverWord(0));
+        Do("call GameplayManager SetGameLanguage 3");
+        Assert.Equal("Hello", GameConstant.GetLevelCoverWord(0));
 
         Do("call GameplayManager ShowVoiceoverPanel");
         Assert.True(Game.VoiceoverPanel.activeSelf);
