@@ -130,7 +130,7 @@ public static class Program
         }
         else
         {
-            result = (m as PropertyInfo)?.GetValue(owner) ?? ((FieldInfo)m).GetValue(owner);
+            result = m is PropertyInfo property ? property.GetValue(owner) : ((FieldInfo)m).GetValue(owner);
         }
         Console.WriteLine($"= {result}");
     }

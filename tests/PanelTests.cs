@@ -51,15 +51,15 @@ public class PanelTests : GameTest
     public void PopUpFadesOutThenCallsOnHideThenCloses()
     {
         var popUp = Game.PopupPanel;
-        var closedAtHide = false;
-        popUp.ShowPanel("Hi", () => closedAtHide = !popUp.Panel.activeSelf);
+        bool? openAtHide = null;
+        popUp.ShowPanel("Hi", () => openAtHide = popUp.Panel.activeSelf);
         Wait(0.6);
         Assert.Equal(1f, popUp.MessageText.color.a);
         Wait(2.3);
         Assert.True(popUp.Panel.activeSelf);
         Wait(0.2);
         Assert.False(popUp.Panel.activeSelf);
-        Assert.False(closedAtHide);
+        Assert.True(openAtHide);
     }
 
     [Fact]
