@@ -135,7 +135,7 @@ namespace UnityEngine
 
         internal static bool CanWake(GameObject go) => go.live && !loading && go.activeInHierarchy;
 
-        internal static void Wake(Component c, bool enable)
+        internal static void Wake(Component c)
         {
             if (c is MonoBehaviour b && !b.destroyed)
             {
@@ -144,7 +144,7 @@ namespace UnityEngine
                     b.awoken = true;
                     Call(b, "Awake");
                 }
-                if (enable && b.enabled)
+                if (b.enabled)
                 {
                     Call(b, "OnEnable");
                 }
@@ -157,7 +157,7 @@ namespace UnityEngine
             {
                 return;
             }
-            go.components.ToList().ForEach(c => Wake(c, true));
+            go.components.ToList().ForEach(Wake);
             go.transform.children.ToList().ForEach(c => WakeTree(c.gameObject));
         }
 

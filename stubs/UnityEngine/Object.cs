@@ -59,7 +59,7 @@ namespace UnityEngine
             components.Add(c);
             if (Engine.CanWake(this))
             {
-                Engine.Wake(c, true);
+                Engine.Wake(c);
             }
             return c;
         }
@@ -111,7 +111,6 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Vector3 localScale = Vector3.one;
-        public Quaternion rotation = Quaternion.identity;
         public Transform parent { get; private set; }
         internal readonly List<Transform> children = new List<Transform>();
 
