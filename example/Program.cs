@@ -145,10 +145,10 @@ public static class Program
         {
             return Enum.Parse(type, text);
         }
-        if (type == typeof(Color))
+        if (type == typeof(Color) || type == typeof(Vector3))
         {
             var c = text.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-            return new Color(c[0], c[1], c[2], c.Length > 3 ? c[3] : 1f);
+            return type == typeof(Vector3) ? new Vector3(c[0], c[1], c[2]) : new Color(c[0], c[1], c[2], c.Length > 3 ? c[3] : 1f);
         }
         if (typeof(Component).IsAssignableFrom(type))
         {

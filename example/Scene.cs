@@ -147,11 +147,12 @@ public static class Scene
         return clips;
     }
 
-    // A clip prefab: the clip head with its body, collider, sprite and a pinned tail, and the part
-    // that makes it a shaver part or a pump.
+    // A clip prefab: the clip head (a controller's where its name says NS) with its body, collider,
+    // sprite and a pinned tail, and the part that makes it a shaver part or a pump.
     static T Head<T>(string name) where T : Component
     {
         var head = new GameObject(name).AddComponent<ClipHead>();
+        head.IsNSClipHead = name.StartsWith("NS") || name.EndsWith("NS");
         head.Rigidbody2D = head.gameObject.AddComponent<Rigidbody2D>();
         head.BoxCollider2D = head.gameObject.AddComponent<BoxCollider2D>();
         head.SpriteRenderer = head.gameObject.AddComponent<SpriteRenderer>();

@@ -202,13 +202,13 @@ public class ClipControl : MonoBehaviour
     public void DestoryAllTouchClipHead()
     {
         // Destroyed heads stay in the list and compare equal to null, so they are skipped rather
-        // than destroyed twice.
+        // than destroyed twice. Controller heads are kept.
         for (int i = 0; i < ClipHeads.Count; i++)
         {
-            if (ClipHeads[i] != null)
+            if (ClipHeads[i] != null && !ClipHeads[i].IsNSClipHead)
                 Destroy(ClipHeads[i].gameObject);
         }
-        ClipHeads.Clear();
+        ClipHeads.RemoveAll(h => h == null || !h.IsNSClipHead);
     }
 
     public void StartStressed(AngerLogic angerLogic)

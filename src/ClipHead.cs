@@ -52,7 +52,7 @@ public class ClipHead : MonoBehaviour
     private ClipHead _dependentCliphead;
     public void OnNSJoyconMoved(Vector3 speed)
     {
-        Rigidbody2D.MovePosition(speed * Time.deltaTime);
+        Rigidbody2D.MovePosition(transform.position + speed * Time.deltaTime);
     }
     void Awake()
     {

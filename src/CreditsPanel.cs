@@ -76,6 +76,9 @@ public class CreditsPanel : MonoBehaviour
 
         SpecialThanksText.text = _original_specialThanksText;
 
+        // A fade-out still running would deactivate the panel shown now.
+        Images.ForEach(image => image.DOKill());
+        Texts.ForEach(text => text.DOKill());
         // Alpha is zeroed before activation so the panel doesn't appear at full opacity before the
         // 2-second fade.
         Images.ForEach(image => image.color = new Color(image.color.r, image.color.g, image.color.b, 0f));

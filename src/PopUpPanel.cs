@@ -9,6 +9,8 @@ public class PopUpPanel : MonoBehaviour {
 	public List<Image> PopUpImages;
 	public Text MessageText;
 
+	private int _shownCount;
+
 	void Awake() {
 		PopUpImages.ForEach(image => {
 			image.color = new Color(image.color.r, image.color.g, image.color.b, 0);
@@ -24,6 +26,11 @@ public class PopUpPanel : MonoBehaviour {
 	/// starting at 2.5 s.
 	/// </summary>
 	public void ShowPanel(string message, Action onHide = null) {
+		// A message still shown is ended first: its onHide runs, and its fades no longer hide
+		// this one.
+		MessageText.DOKill (true);
+		PopUpImages.ForEach(image => image.DOKill());
+		var shown = ++_shownCount;
 		Panel.SetActive (true);
 		MessageText.font = GameplayManager.Instance.LanguageFontMap [AutoLocalization.LocalizationData.Entity.CurrentLanguage];
 		MessageText.text = message;
@@ -33,12 +40,14 @@ public class PopUpPanel : MonoBehaviour {
 		});
 		MessageText.DOFade (1.0f, 0.5f).SetEase (Ease.InSine);
 		// onHide runs before the panel deactivates, and only after the text's fade-out, so the
-		// text tween drives completion.
+		// text tween drives completion. A message that onHide shows keeps the panel open.
 		MessageText.DOFade (0.0f, 0.5f).SetEase (Ease.OutSine).SetDelay (2.5f).OnComplete (() => {
 			if (onHide != null) {
 				onHide();
 			}
-			Panel.SetActive(false);
+			if (shown == _shownCount) {
+				Panel.SetActive(false);
+			}
 		});
 
 		PopUpImages.ForEach(image => {

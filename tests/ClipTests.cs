@@ -177,10 +177,12 @@ public class ClipTests : GameTest
         Assert.True(left.IsNSJoyconPressed);
         Do("call ClipControl OnNSLeftJoyconButtonReleased");
         Assert.False(left.IsNSJoyconPressed);
+        Do("call NSLeftHead(Clone) OnNSJoyconMoved 60,0,0");
+        Assert.Equal(-9f, left.transform.position.x, 3);
 
         Do("call ClipControl OnRightJoyconActivated");
         Engine.Frame();
-        Assert.Equal("NSRightHead(Clone)", Heads.Single().name);
+        Assert.Equal(new[] { "NSLeftHead(Clone)", "NSRightHead(Clone)" }, Heads.Select(h => h.name));
 
         Do("touch 2 began 540 960");
         Assert.Equal("ClipHead(Clone)", Heads.Single().name);
@@ -189,6 +191,13 @@ public class ClipTests : GameTest
         Do("call ClipControl OnLeftJoyconActivated");
         Engine.Frame();
         Assert.Empty(Heads);
+
+        Clips.EnableControl = true;
+        Do("set ClipControl ShaverMode true");
+        Do("call ClipControl OnLeftJoyconActivated");
+        Do("call ClipControl OnRightJoyconActivated");
+        Engine.Frame();
+        Assert.Same(Object.FindObjectOfType<ShaverPlug>(), Object.FindObjectOfType<ShaverLogic>().ShaverPlug);
     }
 
     [Fact]

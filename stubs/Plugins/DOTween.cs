@@ -58,7 +58,8 @@ namespace DG.Tweening
 
         internal static void StepAll(float deltaTime)
         {
-            foreach (var tween in active.ToList().Where(t => !t.Step(deltaTime)))
+            // A tween killed during this step is skipped.
+            foreach (var tween in active.ToList().Where(t => active.Contains(t) && !t.Step(deltaTime)))
             {
                 active.Remove(tween);
             }
@@ -83,6 +84,8 @@ namespace DG.Tweening
             {
                 return true;
             }
+            // Out of the list before its callback, which may kill or start tweens on the target.
+            active.Remove(this);
             try
             {
                 _onComplete?.Invoke();
@@ -92,6 +95,20 @@ namespace DG.Tweening
                 Engine.Report("tween OnComplete", e);
             }
             return false;
+        }
+
+        // Ends the target's tweens; with complete, each first reaches its end value and completes.
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            var tweens = active.Where(t => t._target == target).ToList();
+            foreach (var tween in tweens.Where(active.Contains))
+            {
+                if (!complete || !tween.Step(float.PositiveInfinity))
+                {
+                    active.Remove(tween);
+                }
+            }
+            return tweens.Count;
         }
 
         float Eased(float t) => _ease switch
@@ -132,5 +149,7 @@ namespace DG.Tweening
 
         public static Tween DOFade(this SpriteRenderer target, float endValue, float duration) =>
             Tween.Fade(target, () => target.color, c => target.color = c, endValue, duration);
+
+        public static int DOKill(this Component target, bool complete = false) => Tween.Kill(target, complete);
     }
 }
