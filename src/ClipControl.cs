@@ -132,13 +132,13 @@ public class ClipControl : MonoBehaviour
             }
             else
             {
-                ClipHead tmp = Instantiate(NSLeftHeadPrefab, LeftSpawnPosition, Quaternion.identity);
-                tmp.IsNSLeftClipHead = true;
+                ClipHead clipHead = Instantiate(NSLeftHeadPrefab, LeftSpawnPosition, Quaternion.identity);
+                clipHead.IsNSLeftClipHead = true;
                 // Controller clips spawn at three times the prefab scale. Touch clips scale by
                 // screen size instead.
-                tmp.transform.localScale = new Vector3(3f, 3f, 3f);
-                ClipHeads.Add(tmp);
-                NSLeftHead = tmp;
+                clipHead.transform.localScale = new Vector3(3f, 3f, 3f);
+                ClipHeads.Add(clipHead);
+                NSLeftHead = clipHead;
             }
         }
         
@@ -176,11 +176,11 @@ public class ClipControl : MonoBehaviour
             }
             else
             {
-                ClipHead tmp = Instantiate(NSRightHeadPrefab, RightSpawnPosition, Quaternion.identity);
-                tmp.IsNSLeftClipHead = false;
-                tmp.transform.localScale = new Vector3(3f, 3f, 3f);
-                ClipHeads.Add(tmp);
-                NSRightHead = tmp;
+                ClipHead clipHead = Instantiate(NSRightHeadPrefab, RightSpawnPosition, Quaternion.identity);
+                clipHead.IsNSLeftClipHead = false;
+                clipHead.transform.localScale = new Vector3(3f, 3f, 3f);
+                ClipHeads.Add(clipHead);
+                NSRightHead = clipHead;
             }
         }
         
@@ -299,14 +299,14 @@ public class ClipControl : MonoBehaviour
                             // A fresh clip cancels every pending handover.
                             ClipHeads.Where(h => h != null && h.StartedDestroy).ToList().ForEach(h => Destroy(h.gameObject));
                             ClipHeads.RemoveAll(h => h == null);
-                            ClipHead tmp = Instantiate(ClipHeadPrefab, newClipPosition, Quaternion.identity);
+                            ClipHead clipHead = Instantiate(ClipHeadPrefab, newClipPosition, Quaternion.identity);
                             // Shrinks clips as the screen's height plus width in inches moves away
                             // from 5.68. At a sum of 5.68 the factor is 1.25. At 11.36 it is 1.25
                             // − 0.5·√1 = 0.75. The 0.25 floor is reached at a sum of 28.4. The 2
                             // ceiling is never reached.
-                            tmp.transform.localScale *= Mathf.Clamp(1.25f-0.5f* Mathf.Sqrt(Mathf.Abs(5.68f-GameConstant.CurrentScreenHeightInch-GameConstant.CurrentScreenWidthInch)/ 5.68f),0.25f,2f);
-                            tmp.LinkedTouchId = t.fingerId;
-                            ClipHeads.Add(tmp);
+                            clipHead.transform.localScale *= Mathf.Clamp(1.25f-0.5f* Mathf.Sqrt(Mathf.Abs(5.68f-GameConstant.CurrentScreenHeightInch-GameConstant.CurrentScreenWidthInch)/ 5.68f),0.25f,2f);
+                            clipHead.LinkedTouchId = t.fingerId;
+                            ClipHeads.Add(clipHead);
                         }
 
                     }

@@ -21,12 +21,12 @@ public class CreditsPanel : MonoBehaviour
     public Sprite InstagramSprite;
     public Sprite WeiboSprite;
 
-    private string _original_specialThanksText;
+    private string _originalSpecialThanksText;
 
     private void Awake()
     {
         // Cached once so every ShowPanel restores the initial text.
-        _original_specialThanksText = SpecialThanksText.text;
+        _originalSpecialThanksText = SpecialThanksText.text;
     }
 
     public void OpenDiscord()
@@ -59,9 +59,9 @@ public class CreditsPanel : MonoBehaviour
             SocialMediaButton.onClick.AddListener(() =>
             {
                 GameplayManager.Instance.VibrateDeviceMedium();
-                var tmptime = Time.timeSinceLevelLoad;
+                var openTime = Time.timeSinceLevelLoad;
                 Application.OpenURL("instagram://user?username=examplestudio");
-                if (Time.timeSinceLevelLoad - tmptime <= 1f)
+                if (Time.timeSinceLevelLoad - openTime <= 1f)
                 {
                     Application.OpenURL("https://www.instagram.com/examplestudio/");
                 }
@@ -74,7 +74,7 @@ public class CreditsPanel : MonoBehaviour
         _panelClosed = false;
         _canClose = canClose;
 
-        SpecialThanksText.text = _original_specialThanksText;
+        SpecialThanksText.text = _originalSpecialThanksText;
 
         // A fade-out still running would deactivate the panel shown now.
         Images.ForEach(image => image.DOKill());

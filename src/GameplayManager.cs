@@ -305,21 +305,21 @@ public class GameplayManager : MonoBehaviour
                 {"levelId", CurrentGameLevel.LevelId}
             });
 
-                ShareSheet _shareSheet = new ShareSheet();                
+                ShareSheet shareSheet = new ShareSheet();                
 
-                _shareSheet.ExcludedShareOptions = new eShareOptions[0];
+                shareSheet.ExcludedShareOptions = new eShareOptions[0];
 
-                _shareSheet.AttachImage(CurrentGameLevel.SharingTexture);
+                shareSheet.AttachImage(CurrentGameLevel.SharingTexture);
 
-                _shareSheet.Text = LocalizationData.Entity.GetLocalizedText("level_cover_word_" + CurrentGameLevel.LevelId) + " - " + LocalizationData.Entity.GetLocalizedText("game_full_desc");
+                shareSheet.Text = LocalizationData.Entity.GetLocalizedText("level_cover_word_" + CurrentGameLevel.LevelId) + " - " + LocalizationData.Entity.GetLocalizedText("game_full_desc");
 
                 NPBinding.UI.SetPopoverPointAtLastTouchPosition();
-                NPBinding.Sharing.ShowView(_shareSheet, FinishedSharing);
+                NPBinding.Sharing.ShowView(shareSheet, FinishedSharing);
             }
         }
     }
 
-    void FinishedSharing(eShareResult _result)
+    void FinishedSharing(eShareResult result)
     {
         Time.timeScale = 1f;
     }

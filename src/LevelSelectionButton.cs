@@ -26,8 +26,8 @@ public class LevelSelectionButton : MonoBehaviour {
 		Images.ForEach (image => {
 			image.color = new Color(image.color.r, image.color.g, image.color.b, 0);
 		});
-		Texts.ForEach (image => {
-			image.color = new Color(image.color.r, image.color.g, image.color.b, 0);
+		Texts.ForEach (text => {
+			text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
 		});
 
 		Images.ForEach (image => {

@@ -24,8 +24,8 @@ public class LevelSelectionPanel : MonoBehaviour {
 		Images.ForEach(image => {
 			image.color = new Color(image.color.r, image.color.g, image.color.b, 0);
 		});
-		Texts.ForEach (image => {
-			image.color = new Color(image.color.r, image.color.g, image.color.b, 0);
+		Texts.ForEach (text => {
+			text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
 		});
 
 		// Defaults to 0 when nothing was ever beaten, leaving every button with a positive id
