@@ -554,9 +554,9 @@ public class GameplayManager : MonoBehaviour
     {
         // On screens taller than 16:9 the orthographic size is scaled up so the width is kept. For
         // example, at 2:1 the size grows by 2 / 1.778, about 1.125.
-        if ((float)Screen.height / (float)Screen.width > 16f / 9f)
+        if ((float)Screen.height / Screen.width > 16f / 9f)
         {
-            Camera.main.orthographicSize = Camera.main.orthographicSize * ((float)Screen.height / (float)Screen.width / (16f / 9f));
+            Camera.main.orthographicSize = Camera.main.orthographicSize * ((float)Screen.height / Screen.width / (16f / 9f));
         }
     }
 
@@ -583,8 +583,7 @@ public class GameplayManager : MonoBehaviour
         PlayerPrefs.SetInt("VoiceOver", (int)VoiceOver);
         PlayerPrefs.Save();
 
-        // The language codes 2 and 12 are passed here as raw AvailableLanguage values.
-        Instance.SetGameLanguage(2);
+        Instance.SetGameLanguage((int)AvailableLanguage.ChineseTrad);
 
         HideVoiceoverPanel();
     }
@@ -595,7 +594,7 @@ public class GameplayManager : MonoBehaviour
         PlayerPrefs.SetInt("VoiceOver", (int)VoiceOver);
         PlayerPrefs.Save();
 
-        Instance.SetGameLanguage(12);
+        Instance.SetGameLanguage((int)AvailableLanguage.ChineseTw);
 
         HideVoiceoverPanel();
     }
@@ -669,7 +668,7 @@ public class GameplayManager : MonoBehaviour
                 VoiceOver = VoiceOverType.Cantonese;
                 PlayerPrefs.SetInt("VoiceOver", (int)VoiceOver);
 
-                SetGameLanguage(2);
+                SetGameLanguage((int)AvailableLanguage.ChineseTrad);
             }
             else
             {
@@ -895,9 +894,9 @@ public class GameplayManager : MonoBehaviour
         {
             MinSessionCount = 0,
             MinCustomEventsCount = 0,
-            DelayAfterInstallInSeconds = Mathf.CeilToInt(0f),
-            DelayAfterLaunchInSeconds = Mathf.CeilToInt(0f),
-            PostponeCooldownInSeconds = Mathf.CeilToInt(0f),
+            DelayAfterInstallInSeconds = 0,
+            DelayAfterLaunchInSeconds = 0,
+            PostponeCooldownInSeconds = 0,
             RequireInternetConnection = false
         });
 

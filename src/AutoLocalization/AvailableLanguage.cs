@@ -1,8 +1,7 @@
 namespace AutoLocalization
 {
     /// <summary>
-    /// The game's languages. The values are saved in the preferences, and GameplayManager passes
-    /// ChineseTrad (Cantonese) as 2 and ChineseTw (PuTongHua) as 12.
+    /// The game's languages. The values are saved in the preferences.
     /// </summary>
     public enum AvailableLanguage
     {

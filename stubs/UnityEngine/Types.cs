@@ -91,6 +91,5 @@ namespace UnityEngine
         public static int Clamp(int value, int min, int max) => Math.Clamp(value, min, max);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Abs(float f) => MathF.Abs(f);
-        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
     }
 }
