@@ -46,35 +46,35 @@ public static class Program
         }
     }
 
-    public static void Run(string[] w)
+    public static void Run(string[] words)
     {
-        switch (w[0])
+        switch (words[0])
         {
             case "wait":
-                for (var n = (int)Math.Round(float.Parse(w[1], CultureInfo.InvariantCulture) * 60); n > 0; n--)
+                for (var n = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 60); n > 0; n--)
                 {
                     Engine.Frame();
                 }
                 break;
             case "touch":
-                var touch = new Touch { fingerId = int.Parse(w[1]), phase = Enum.Parse<TouchPhase>(w[2], true), position = new Vector2(float.Parse(w[3], CultureInfo.InvariantCulture), float.Parse(w[4], CultureInfo.InvariantCulture)) };
+                var touch = new Touch { fingerId = int.Parse(words[1]), phase = Enum.Parse<TouchPhase>(words[2], true), position = new Vector2(float.Parse(words[3], CultureInfo.InvariantCulture), float.Parse(words[4], CultureInfo.InvariantCulture)) };
                 Engine.Frame(touches: new[] { touch });
                 break;
             case "fur":
                 var fur = new Collision2D(Engine.Objects.First(o => o.tag == "Fur"));
-                var held = ClipControl.Instance.ClipHeads.Where(h => h != null && h.LinkedTouchId == int.Parse(w[1])).ToList();
-                Engine.Frame(contacts: () => held.ForEach(h => h.SendMessage(w[2] == "on" ? "OnCollisionEnter2D" : "OnCollisionExit2D", fur)));
+                var held = ClipControl.Instance.ClipHeads.Where(h => h != null && h.LinkedTouchId == int.Parse(words[1])).ToList();
+                Engine.Frame(contacts: () => held.ForEach(h => h.SendMessage(words[2] == "on" ? "OnCollisionEnter2D" : "OnCollisionExit2D", fur)));
                 break;
             case "trigger":
                 var trigger = Engine.Objects.First(o => o.name == "MenuTrigger").GetComponent<BoxCollider2D>();
-                var item = Engine.Objects.SelectMany(o => o.GetComponents<LevelMenuItem>()).First(i => i.LevelId == int.Parse(w[1]));
+                var item = Engine.Objects.SelectMany(o => o.GetComponents<LevelMenuItem>()).First(i => i.LevelId == int.Parse(words[1]));
                 Engine.Frame(contacts: () => item.SendMessage("OnTriggerEnter2D", trigger));
                 break;
             case "key":
-                Engine.Frame(keys: new[] { Enum.Parse<KeyCode>(w[1], true) });
+                Engine.Frame(keys: new[] { Enum.Parse<KeyCode>(words[1], true) });
                 break;
             case "click":
-                var target = Engine.Objects.First(o => o.name == w[1]);
+                var target = Engine.Objects.First(o => o.name == words[1]);
                 target.GetComponent<Button>()?.Click();
                 if (target.GetComponent<QuickTap>() is { enabled: true } tap)
                 {
@@ -82,11 +82,11 @@ public static class Program
                 }
                 break;
             case "call":
-                Call(w[1], w[2], w.Skip(3).ToArray());
+                Call(words[1], words[2], words.Skip(3).ToArray());
                 break;
             case "set":
-                var (owner, field) = Find(w[1], c => c.GetType().GetField(w[2]));
-                field.SetValue(owner, Value(string.Join(" ", w.Skip(3)), field.FieldType));
+                var (owner, field) = Find(words[1], c => c.GetType().GetField(words[2]));
+                field.SetValue(owner, Value(string.Join(" ", words.Skip(3)), field.FieldType));
                 break;
             case "show":
                 Show();
