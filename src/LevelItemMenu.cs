@@ -29,10 +29,11 @@ public class LevelItemMenu : MonoBehaviour
 
         Panel.SetActive(true);
 
+        var newestLevelPlayed = PlayerPrefs.GetInt("NewestLevelPlayed", 0);
         LevelMenuItem toItem = null;
         foreach (var item in Items)
         {
-            item.Init(PlayerPrefs.GetInt("NewestLevelPlayed", 0));
+            item.Init(newestLevelPlayed);
 
             if (GameConstant.LevelIdMap.IndexOf(item.LevelId) <= GameConstant.LevelIdMap.IndexOf(fromLevel))
             {

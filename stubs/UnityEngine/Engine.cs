@@ -41,12 +41,11 @@ namespace UnityEngine
         }
 
         /// <summary>Takes a scene object out of the world: it becomes a prefab to copy from.</summary>
-        public static GameObject Prefab(GameObject go)
+        public static void Prefab(GameObject go)
         {
             go.live = false;
             objects.Remove(go);
             go.transform.children.ForEach(c => Prefab(c.gameObject));
-            return go;
         }
 
         /// <summary>One frame of the given length, with the touches, keys and physics contacts of that frame.</summary>
@@ -282,7 +281,6 @@ namespace UnityEngine
     {
         internal static KeyCode[] keys = new KeyCode[0];
         public static Touch[] touches { get; internal set; } = new Touch[0];
-        public static int touchCount => touches.Length;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
     }
 
